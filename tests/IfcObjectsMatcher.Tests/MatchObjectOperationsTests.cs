@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Linq;
+using IfcObjectsMatcher;
+using Xunit;
+using static IfcObjectsMatcher.Tests.MatchObjectTests;
+using Operations = IfcObjectsMatcher.MatchObjectOperations<System.Collections.Generic.List<IfcObjectsMatcher.MatchObject<string>>, string>;
+
+namespace IfcObjectsMatcher.Tests
+{
+    public class MatchObjectOperationsTests
+    {
+        [Fact]
+        public void SelectUniqObjectsMergesSameNamedObjects()
+        {
+            var first = Root("Wall", "Height");
+            first.FindProperty("Height", null).AddValue("1");
+            first.FindProperty("Height", null).AddValue("2");
+            var second = Root("Wall", "Height", "Width");
+            foreach (string v in new[] { "2", "3", "4" }) second.FindProperty("Height", null).AddValue(v);
+            int max = Operations.ValueItemsMaxNumber;
+            Operations.ValueItemsMaxNumber = 3;
+            try
+            {
+                var result = Operations.SelectUniqObjects(new List<MatchObject<string>> { first, Root("Slab"), second }, true);
+
+                Assert.Equal(new[] { "Wall", "Slab" }, result.Select(o => o.Name));
+                Assert.Equal(new[] { "Height", "Width" }, result[0].Properties.Select(p => p.Name));
+                Assert.Equal(new[] { "1", "2", "3" }, result[0].FindProperty("Height", null).Values);
+            }
+            finally
+            {
+                Operations.ValueItemsMaxNumber = max;
+            }
+        }
+    }
+}
