@@ -307,8 +307,8 @@ namespace IfcObjectsMatcher
                 OnMatchRemoving(this, ea);
                 if (ea.Cancel) return false;
                 matchedObjects.Remove(value);
-                // Only the root's counter is lowered here, while AddMatchedObject also raises the
-                // counter of a Property-type parent.
+                // As in AddMatchedObject, the counter of a Property-type parent is lowered too.
+                if (!IsRoot && Parent.MatchObjectType == MatchObjectType.Property) Parent.MatchedPropertiesCount--;
                 if (!IsRoot) GetRoot().MatchedPropertiesCount--;
                 if (matchedObjects.Count == 0)
                 {
@@ -319,6 +319,7 @@ namespace IfcObjectsMatcher
                 // The reverse call undoes the other side of the link; it ends because
                 // MatchesObject(this) is already false there once the other side is removed.
                 value.RemoveMatchedObject(this);
+                if (!IsRoot && Parent.MatchObjectType == MatchObjectType.Property) Parent.OnPropertyMatchRemoved(Parent, new MatchObjectChangeEventArgs<T>(this, value));
                 if (!IsRoot) GetRoot().OnPropertyMatchRemoved(GetRoot(), new MatchObjectChangeEventArgs<T>(this, value));
                 OnMatchRemoved(this, new MatchObjectChangeEventArgs<T>(this, value));
                 return true;

@@ -99,6 +99,24 @@ namespace IfcObjectsMatcher.Tests
         }
 
         [Fact]
+        public void RemovingASubPropertyMatchLowersItsPropertyParentsCount()
+        {
+            var beam = Root("Beam", "Profile");
+            var ifc = Root("IfcBeam", "Profile");
+            var width = beam.FindProperty("Profile", null).Properties.Add(new MatchObject<string>("Width", MatchState.Unmatched, null, null, MatchObjectType.Property));
+            var ifcWidth = ifc.FindProperty("Profile", null).Properties.Add(new MatchObject<string>("Width", MatchState.Unmatched, null, null, MatchObjectType.Property));
+            var removed = new List<MatchObject<string>>();
+            width.Parent.PropertyMatchRemoved += (s, e) => removed.Add(e.MatchedObject);
+
+            width.AddMatchedObject(ifcWidth);
+            width.RemoveMatchedObject(ifcWidth);
+
+            Assert.Equal(0, width.Parent.MatchedPropertiesCount);
+            Assert.Equal(0, ifcWidth.Parent.MatchedPropertiesCount);
+            Assert.Equal(new[] { width }, removed);
+        }
+
+        [Fact]
         public void AllPropertiesNotNeedingAMatchMakeTheParentSo()
         {
             var wall = Root("Wall", "Height", "Width");
