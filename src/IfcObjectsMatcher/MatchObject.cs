@@ -338,6 +338,9 @@ namespace IfcObjectsMatcher
             {
                 RemoveMatchedObject(matchedObjects[i]);
             }
+            // A root clears its properties too, and a property set, never matched itself, its own.
+            if (MatchObjectType != MatchObjectType.Property)
+                foreach (MatchObject<T> item in Properties) item.ClearMatchedObjects();
         }
 
         /// <summary>

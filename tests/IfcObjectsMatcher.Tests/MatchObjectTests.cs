@@ -117,6 +117,27 @@ namespace IfcObjectsMatcher.Tests
         }
 
         [Fact]
+        public void ClearingARootClearsItsPropertiesAndThoseOfItsSets()
+        {
+            var wall = Root("Wall", "Length");
+            var ifc = Root("IfcWall", "Length");
+            wall.Properties.Add(Set("Pset")).Properties.Add("Height");
+            ifc.Properties.Add(Set("Pset")).Properties.Add("Height");
+            wall.AddMatchedObject(ifc);
+            wall.FindProperty("Length", null).AddMatchedObject(ifc.FindProperty("Length", null));
+            wall.FindProperty("Height", "Pset").AddMatchedObject(ifc.FindProperty("Height", "Pset"));
+
+            wall.ClearMatchedObjects();
+
+            foreach (var o in new[] { wall, ifc, wall.FindProperty("Length", null), ifc.FindProperty("Length", null), wall.FindProperty("Height", "Pset"), ifc.FindProperty("Height", "Pset") })
+            {
+                Assert.Empty(o.MatchedObjects);
+                Assert.Equal(o.DefaultState, o.State);
+            }
+            Assert.Equal(0, wall.MatchedPropertiesCount);
+        }
+
+        [Fact]
         public void AllPropertiesNotNeedingAMatchMakeTheParentSo()
         {
             var wall = Root("Wall", "Height", "Width");
