@@ -53,8 +53,7 @@ namespace IfcObjectsMatcher
 
 
         /// <summary>
-        /// Recursively merges child properties by Name into mergeToObject and returns the object to
-        /// use, which may be a new instance.
+        /// Recursively merges child properties by Name into mergeToObject, in place, and returns it.
         /// </summary>
         private static MatchObject<TAssocObj> DoMerge(MatchObject<TAssocObj> mergeFromObject, MatchObject<TAssocObj> mergeToObject)
         {
@@ -67,7 +66,8 @@ namespace IfcObjectsMatcher
                 MatchObject<TAssocObj> tempNewObj = new MatchObject<TAssocObj>(mergeToObject);
                 tempNewObj.Properties.Clear();
                 tempNewObj = DoMerge(mergeToObject, tempNewObj);
-                mergeToObject = tempNewObj;
+                mergeToObject.Properties.Clear();
+                foreach (MatchObject<TAssocObj> p in tempNewObj.Properties) mergeToObject.Properties.Add(p);
             }
 
 
@@ -94,8 +94,6 @@ namespace IfcObjectsMatcher
                         mergeObjectValues(p, pp);
 
 
-                        // The returned object is dropped here, so the recursion relies on pp being
-                        // changed in place.
                         DoMerge(p, pp);
                     }
                 }

@@ -32,5 +32,23 @@ namespace IfcObjectsMatcher.Tests
                 Operations.ValueItemsMaxNumber = max;
             }
         }
+
+        [Fact]
+        public void SelectUniqObjectsMergesInsidePropertySetsWithSeveralProperties()
+        {
+            var first = Root("Wall");
+            var firstSet = first.Properties.Add(Set("Pset"));
+            firstSet.Properties.Add("A").AddValue("a1");
+            firstSet.Properties.Add("B").AddValue("b1");
+            var second = Root("Wall");
+            var secondSet = second.Properties.Add(Set("Pset"));
+            secondSet.Properties.Add("C").AddValue("c1");
+            secondSet.Properties.Add("A").AddValue("a2");
+
+            var wall = Assert.Single(Operations.SelectUniqObjects(new List<MatchObject<string>> { first, second }, true));
+
+            var pset = Assert.Single(wall.Properties);
+            Assert.Equal(new[] { "A: a1 a2", "B: b1", "C: c1" }, pset.Properties.Select(p => p.Name + ": " + string.Join(" ", p.Values)));
+        }
     }
 }
