@@ -128,6 +128,7 @@ namespace IfcObjectsMatcher
         public MatchObject(MatchObject<T> source)
             : this(source.Name, source.DefaultState, null, source.AssociatedObject, source.MatchObjectType)
         {
+            MatchType = source.MatchType;
             // The chained constructor was given a null value, so the values are copied here one by
             // one; empty entries are skipped just as AddValue would skip them.
             foreach (string s in source.Values)

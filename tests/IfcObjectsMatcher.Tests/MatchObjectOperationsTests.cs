@@ -50,5 +50,19 @@ namespace IfcObjectsMatcher.Tests
             var pset = Assert.Single(wall.Properties);
             Assert.Equal(new[] { "A: a1 a2", "B: b1", "C: c1" }, pset.Properties.Select(p => p.Name + ": " + string.Join(" ", p.Values)));
         }
+
+        [Fact]
+        public void SelectUniqObjectsKeepsAOneToManyProperty()
+        {
+            var wall = Root("Wall");
+            wall.Properties.Add("Layers", null, MatchType.OneToMany);
+            var ifc = Root("IfcWall", "Layer1", "Layer2");
+
+            var layers = Operations.SelectUniqObjects(new List<MatchObject<string>> { wall }, true)[0].FindProperty("Layers", null);
+            layers.AddMatchedObject(ifc.FindProperty("Layer1", null));
+            layers.AddMatchedObject(ifc.FindProperty("Layer2", null));
+
+            Assert.Equal(2, layers.MatchedObjects.Count);
+        }
     }
 }
