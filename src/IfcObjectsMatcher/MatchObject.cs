@@ -333,15 +333,21 @@ namespace IfcObjectsMatcher
         /// </summary>
         public void ClearMatchedObjects()
         {
+            ClearMatchedObjects(MatchObjectType != MatchObjectType.Property);
+        }
+
+        private void ClearMatchedObjects(bool withProperties)
+        {
             // The loop runs backwards because each call removes an item from matchedObjects; a
             // cancelled removal just leaves that entry in place.
             for (int i = matchedObjects.Count - 1; i >= 0; i--)
             {
                 RemoveMatchedObject(matchedObjects[i]);
             }
-            // A root clears its properties too, and a property set, never matched itself, its own.
-            if (MatchObjectType != MatchObjectType.Property)
-                foreach (MatchObject<T> item in Properties) item.ClearMatchedObjects();
+            // A root clears all its properties too, those in sets and under other properties
+            // included, and a property set, never matched itself, its own.
+            if (withProperties)
+                foreach (MatchObject<T> item in Properties) item.ClearMatchedObjects(true);
         }
 
         /// <summary>

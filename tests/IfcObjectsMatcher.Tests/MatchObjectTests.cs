@@ -123,18 +123,22 @@ namespace IfcObjectsMatcher.Tests
             var ifc = Root("IfcWall", "Length");
             wall.Properties.Add(Set("Pset")).Properties.Add("Height");
             ifc.Properties.Add(Set("Pset")).Properties.Add("Height");
+            var unit = wall.FindProperty("Length", null).Properties.Add(new MatchObject<string>("Unit", MatchState.Unmatched, null, null, MatchObjectType.Property));
+            var ifcUnit = ifc.FindProperty("Length", null).Properties.Add(new MatchObject<string>("Unit", MatchState.Unmatched, null, null, MatchObjectType.Property));
             wall.AddMatchedObject(ifc);
+            unit.AddMatchedObject(ifcUnit);
             wall.FindProperty("Length", null).AddMatchedObject(ifc.FindProperty("Length", null));
             wall.FindProperty("Height", "Pset").AddMatchedObject(ifc.FindProperty("Height", "Pset"));
 
             wall.ClearMatchedObjects();
 
-            foreach (var o in new[] { wall, ifc, wall.FindProperty("Length", null), ifc.FindProperty("Length", null), wall.FindProperty("Height", "Pset"), ifc.FindProperty("Height", "Pset") })
+            foreach (var o in new[] { wall, ifc, wall.FindProperty("Length", null), ifc.FindProperty("Length", null), wall.FindProperty("Height", "Pset"), ifc.FindProperty("Height", "Pset"), unit, ifcUnit })
             {
                 Assert.Empty(o.MatchedObjects);
                 Assert.Equal(o.DefaultState, o.State);
             }
             Assert.Equal(0, wall.MatchedPropertiesCount);
+            Assert.Equal(0, unit.Parent.MatchedPropertiesCount);
         }
 
         [Fact]
