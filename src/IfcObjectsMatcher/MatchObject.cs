@@ -364,6 +364,9 @@ namespace IfcObjectsMatcher
             if (MatchObjectType == MatchObjectType.PropertySet) throw new ApplicationException("Попытка сопоставления с PropertySet'ом объекта");
             if (MatchType == MatchType.OneToOne)
                 if (matchedObjects.Count > 0) throw new ApplicationException("Попытка сопоставления не свойства с несколькими объектами");
+            // A one-to-one other side that holds another match is refused here, before this side
+            // changes, as its reverse call would refuse it.
+            if (value.MatchType == MatchType.OneToOne && value.matchedObjects.Count > 0 && !value.MatchesObject(this)) throw new ApplicationException("Попытка сопоставления не свойства с несколькими объектами");
             // Both sides must be of the same kind: root with root, property with property.
             if (value.MatchObjectType != MatchObjectType) throw new ApplicationException("Попытка сопоставить объект и свойство объекта или выполнить другое недопустимое сопоставление");
 

@@ -75,6 +75,10 @@ namespace IfcObjectsMatcher.Tests
             layers.AddMatchedObject(ifc.FindProperty("A", null));
             layers.AddMatchedObject(ifc.FindProperty("B", null));
             Assert.Equal(2, layers.MatchedObjects.Count);
+
+            var height = wall.FindProperty("Height", null);
+            Assert.Throws<ApplicationException>(() => height.AddMatchedObject(ifc.FindProperty("A", null)));
+            Assert.Empty(height.MatchedObjects);
         }
 
         [Fact]
