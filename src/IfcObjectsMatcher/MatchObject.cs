@@ -502,7 +502,6 @@ namespace IfcObjectsMatcher
             else
             {
                 bool result = true;
-                var parent = Parent;
                 foreach (MatchObject<T> item in parent.Properties)
                 {
                     // Siblings in DontNeedMatch never block the check; this object is one of the
@@ -527,7 +526,6 @@ namespace IfcObjectsMatcher
                 // both values.
                 MatchStateChangedEventArgs ea = new MatchStateChangedEventArgs(this.state, state);
                 this.state = state;
-                var parent = Parent;
                 switch (state)
                 {
                     case MatchState.Matched:
